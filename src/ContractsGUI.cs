@@ -42,7 +42,7 @@ public class ContractsGUI : MonoBehaviour
             return;
         }
 
-        Debug.Log("Open contract with id=" + contractConfig);
+        Debug.Log("Open contract with id=" + contractConfig.id);
         // Both references are optional; a null one is skipped.
         if (missionsMenu != null)
         {

@@ -42,6 +42,7 @@ namespace Construction
             contractImage.sprite = contractIcon;
             // Plays the AudioSource under the main camera on every press.
             contractButton.onClick.AddListener(() => Camera.main.GetComponentInChildren<AudioSource>().Play());
+            contractButton.onClick.AddListener(Click);
         }
 
         public void Init(ContractConfig config, Sprite levelIcon, Action<ContractConfig> onClick)

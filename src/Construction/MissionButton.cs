@@ -42,6 +42,7 @@ namespace Construction
             caption.text = LocalizationService.Instance.GetTextByKey("missionNameText") + " " + (index + 1);
             missionImage.sprite = missionIcon;
             missionButton.onClick.AddListener(() => Camera.main.GetComponentInChildren<AudioSource>().Play());
+            missionButton.onClick.AddListener(Click);
         }
 
         public void Init(int contractId, int missionIndex, Sprite levelIcon, Action<int> onClick)

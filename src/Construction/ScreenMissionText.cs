@@ -26,7 +26,7 @@ namespace Construction
         /// Advances one slide. Past the last one it hides all screens and calls onTextRead. An
         /// empty array finishes on the first call.
         /// </summary>
-        private void SetNextSlide()
+        public void SetNextSlide()
         {
             currentSlide++;
 
