@@ -16,10 +16,10 @@ public class MissionTests : GameTest
     public void MissionReadsItsTextRunsTasksInOrderAndFinishedContractPaysReward()
     {
         StartGame(release: true);
-        Assert.Equal("rails.intro", Description);
+        Assert.Equal("The railway needs a new track. Lay it section by section.", Description);
         Assert.Equal("Mission 1", Caption);
         EngineHost.Press(TextScreen.GetComponentInChildren<Button>());
-        Assert.Equal("rails.bases", Description);
+        Assert.Equal("First set the bases in place along the line.", Description);
         ReadText();
         CompleteTask();
         Assert.Equal(1, Profile.GetContractData(0).maxUnlockedMission);
