@@ -24,9 +24,9 @@ public class ExcavatorController : MonoBehaviour
     Construction.GUIController guiController;
 
     void Start () {
-        initialHoleArmAngle = holeArm.rotation.z;
-        initialSmallArmAngle = smallArm.rotation.z;
-        initialScoopAngle = scoop.rotation.z;
+        initialHoleArmAngle = Mathf.DeltaAngle(0f, holeArm.localEulerAngles.x);
+        initialSmallArmAngle = Mathf.DeltaAngle(0f, smallArm.localEulerAngles.x);
+        initialScoopAngle = Mathf.DeltaAngle(0f, scoop.localEulerAngles.x);
         currentHydraulicStatus = false;
         var car = GetComponent<Construction.Car>();
         if (car != null)
@@ -51,6 +51,7 @@ public class ExcavatorController : MonoBehaviour
         {
             ApllyTrackOffset();
             HydraulicSound(false);
+            currentHydraulicStatus = false;
             return;
         }
         // Reset each frame; any part that moves this frame sets it again.

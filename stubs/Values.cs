@@ -97,6 +97,15 @@ namespace UnityEngine
         public static float Min(float a, float b) => Math.Min(a, b);
         public static float Max(float a, float b) => Math.Max(a, b);
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
+
+        /// <summary>
+        /// The shortest turn from one angle to another, in -180 to 180 degrees.
+        /// </summary>
+        public static float DeltaAngle(float current, float target)
+        {
+            var delta = (target - current) % 360f;
+            return delta > 180f ? delta - 360f : delta <= -180f ? delta + 360f : delta;
+        }
     }
 
     public static class Time

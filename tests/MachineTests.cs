@@ -50,6 +50,7 @@ public class MachineTests : GameTest
     public void ExcavatorTurnsItsTowerAndArmsWithinLimitsWithHydraulicSound()
     {
         BuildExcavator();
+        Tilt(Part(excavator, "smallArm").gameObject, -10f);
         CnInputManager.SetAxis("ExcavatorHorizontal", 1f);
         CnInputManager.SetAxis("Arm", -1f);
         CnInputManager.SetAxis("SmallArm", 1f);
@@ -59,7 +60,7 @@ public class MachineTests : GameTest
         Assert.True(sound.isPlaying);
         EngineHost.Run(4f);
         Assert.InRange(Part(excavator, "holeArm").localEulerAngles.x, 25f, 25.4f);
-        Assert.InRange(Signed(Part(excavator, "smallArm").localEulerAngles.x), -75.4f, -75f);
+        Assert.InRange(Signed(Part(excavator, "smallArm").localEulerAngles.x), -85.4f, -85f);
 
         CnInputManager.SetAxis("ExcavatorHorizontal", 0f);
         CnInputManager.SetAxis("Arm", 0f);
@@ -123,8 +124,12 @@ public class MachineTests : GameTest
             dump = Container("Dump");
         });
         Near(scoop, truck);
+        Tilt(scoop, 30f);
+        EngineHost.RunFrame();
+        Assert.Equal(0, Count(scoop));
         for (int load = 1; load <= 2; load++)
         {
+            Tilt(scoop, -50f);
             EngineHost.RunFrame();
             Tilt(scoop, 30f);
             EngineHost.RunFrame();

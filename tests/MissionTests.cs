@@ -239,10 +239,11 @@ public class MissionTests : GameTest
         int reached = 0, left = 0;
         zone.SetReachAction(() => reached++);
         zone.SetOutAction(() => left++);
-        Collider first = Body<MovingObject>("First"), second = Body<MovingObject>("Second");
+        Collider first = Body<MovingObject>("First"), second = Body<MovingObject>("Second"), third = Body<MovingObject>("Third");
         EngineHost.RunFrame();
         zone.gameObject.SendMessage("OnTriggerEnter", first);
         zone.gameObject.SendMessage("OnTriggerEnter", second);
+        zone.gameObject.SendMessage("OnTriggerEnter", third);
         Assert.Equal(1, reached);
         zone.gameObject.SendMessage("OnTriggerExit", first);
         zone.gameObject.SendMessage("OnTriggerExit", first);

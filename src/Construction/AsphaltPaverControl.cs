@@ -114,7 +114,7 @@ namespace Construction
 				armTransform.localRotation *= rotation;
 
 				// This flag is cleared every frame in HydraulicSound, so the sound stops on the
-				// first frame without rotation.
+				// first frame without rotation. A playing sound is not restarted.
 				playHydraulicSound = true;
 			}
 		}
@@ -124,7 +124,10 @@ namespace Construction
 		{
 			if (enable)
 			{
-				hydraulicSound.Play();
+				if (!hydraulicSound.isPlaying)
+				{
+					hydraulicSound.Play();
+				}
 			}
 			else
 			{

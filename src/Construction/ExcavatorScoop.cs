@@ -9,7 +9,7 @@ namespace Construction
     public class ExcavatorScoop : ScoopControl
     {
 
-        private const float ANGLE_FOR_UPPED=-40;
+        private const float ANGLE_FOR_UPPED=130;
         private const float ANGLE_FOR_FILLED = 85;
         private const float ANGLE_FOR_DOWNED=95;
 

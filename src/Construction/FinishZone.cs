@@ -43,13 +43,10 @@ namespace Construction {
 			MovingObject movingUnit = colliderGO.GetComponent<MovingObject>();
 
 			// Only the first arriving moving object fires the reach action; further arrivals are
-			// ignored until it exits. Any other entering collider, or an arrival with no reach
-			// action set, clears the held object.
+			// ignored until it exits.
 			if((movingUnit != null) && (onReach != null) && (reachedObject == null) && movingUnit) {
 				reachedObject = colliderGO;
 				onReach();
-			} else {
-				reachedObject = null;
 			}
 		}
 
