@@ -116,7 +116,10 @@ public class ExcavatorController : MonoBehaviour
     {
         float connectedAxisY = CnInputManager.GetAxis("ExcavatorMovingVertical");
         float connectedAxisX = CnInputManager.GetAxis("ExcavatorMovingHorizontal");
-        // With no vertical input Mathf.Sign returns 1, so the texture still scrolls forward.
-        leftTrack.mainTextureOffset += new Vector2(0f, GetComponent<Rigidbody>().velocity.magnitude * Mathf.Sign(connectedAxisY) * Time.deltaTime);
+        // With no vertical input Mathf.Sign returns 1, so the texture still scrolls forward. Turning
+        // speeds up one track and slows the other.
+        float offset = GetComponent<Rigidbody>().velocity.magnitude * Time.deltaTime;
+        leftTrack.mainTextureOffset += new Vector2(0f, offset * (Mathf.Sign(connectedAxisY) + connectedAxisX));
+        rightTrack.mainTextureOffset += new Vector2(0f, offset * (Mathf.Sign(connectedAxisY) - connectedAxisX));
     }
 }

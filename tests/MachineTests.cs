@@ -36,12 +36,12 @@ public class MachineTests : GameTest
     static Transform Part(GameObject machine, string name) => machine.GetComponentsInChildren<Transform>().First(t => t.gameObject.name == name);
 
     GameObject excavator;
-    Material track = new Material();
+    Material track = new Material(), rightTrack = new Material();
     AudioSource sound;
 
     void BuildExcavator()
     {
-        excavator = Machine<ExcavatorController>(new[] { "holeArm", "smallArm", "scoop", "tower" }, ("leftTrack", track),
+        excavator = Machine<ExcavatorController>(new[] { "holeArm", "smallArm", "scoop", "tower" }, ("leftTrack", track), ("rightTrack", rightTrack),
             ("armInputAxis", "Arm"), ("smallArmInputAxis", "SmallArm"), ("scoopInputAxis", "Scoop"), ("hydraulicSound", sound = new GameObject().AddComponent<AudioSource>()));
         excavator.AddComponent<Car>();
     }
@@ -79,10 +79,16 @@ public class MachineTests : GameTest
         CnInputManager.SetAxis("Arm", -1f);
         EngineHost.Run(0.5f);
         Assert.Equal(1f, track.mainTextureOffset.y, 0.05f);
+        Assert.Equal(1f, rightTrack.mainTextureOffset.y, 0.05f);
         Assert.Equal(0f, Part(excavator, "holeArm").localEulerAngles.x);
         CnInputManager.SetAxis("ExcavatorMovingVertical", -1f);
         EngineHost.Run(0.5f);
         Assert.Equal(0f, track.mainTextureOffset.y, 0.05f);
+        CnInputManager.SetAxis("ExcavatorMovingVertical", 1f);
+        CnInputManager.SetAxis("ExcavatorMovingHorizontal", 0.5f);
+        EngineHost.Run(0.5f);
+        Assert.Equal(1.5f, track.mainTextureOffset.y, 0.05f);
+        Assert.Equal(0.5f, rightTrack.mainTextureOffset.y, 0.05f);
 
         excavator.GetComponent<Car>().ChangeMode(DrivingMode.WorkMode);
         Assert.True(excavator.GetComponent<Rigidbody>().isKinematic);
