@@ -159,13 +159,13 @@ namespace Construction
             {
                 Debug.Log("Start fill");
                 concreteSpawner.StartConcreteFill();
-                var component = concreteFillParticle.gameObject.GetComponent<EllipsoidParticleEmitter>() as ParticleEmitter;
+                var component = concreteFillParticle.gameObject.GetComponent<EllipsoidParticleEmitter>();
                 component.emit = true;
             }
             else
             {
                 Debug.Log("End fill");
-                var component = concreteFillParticle.gameObject.GetComponent<EllipsoidParticleEmitter>() as ParticleEmitter;
+                var component = concreteFillParticle.gameObject.GetComponent<EllipsoidParticleEmitter>();
                 component.emit = false;
                 concreteSpawner.EndConcreteFill();
             }

@@ -48,7 +48,7 @@ namespace Construction
             }
             else
             {
-                var go = Instantiate(contractPrefab) as GameObject;
+                var go = Instantiate(contractPrefab);
                 go.transform.SetParent(transform);
                 currentContract = go.GetComponent<Contract>();
                 StartCoroutine(DelayStartMission(missionIndex));
