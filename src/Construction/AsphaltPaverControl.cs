@@ -77,13 +77,13 @@ namespace Construction
 
 			// Paving starts within 0.1 of 5° but stops only beyond 0.2, so small jitter near the
 			// end does not toggle it.
-			if (!isAsphaltPlace && Mathf.Abs(currentArmRotate - 5f) < 0.1f)
+			if (!isAsphaltPlace && Mathf.Abs(currentArmRotate - ARM_MAX_ANGLE) < 0.1f)
 			{
 				isAsphaltPlace = true;
 				StartAsphaltPlace();
 				Debug.Log("isAsphaltPlace = true");
 			}
-			else if (isAsphaltPlace && Mathf.Abs(currentArmRotate - 5f) > 0.2f)
+			else if (isAsphaltPlace && Mathf.Abs(currentArmRotate - ARM_MAX_ANGLE) > 0.2f)
 			{
 				isAsphaltPlace = false;
 				StopAsphaltPlace();

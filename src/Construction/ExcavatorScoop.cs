@@ -24,7 +24,7 @@ namespace Construction
         {
             // The cross product with world up is horizontal, and Vector3.Angle gives 0 to 180
             // degrees.
-            Vector3 perpendicularToScoopFromUp = Vector3.Cross(transform.right, new Vector3(0, 1, 0));
+            Vector3 perpendicularToScoopFromUp = Vector3.Cross(transform.right, Vector3.up);
             float angle = Vector3.Angle(perpendicularToScoopFromUp, transform.up);
             if(state == ScoopState.Initialed && angle>ANGLE_FOR_UPPED)
             {
@@ -41,7 +41,7 @@ namespace Construction
 
         protected override bool CheckForGiveContent()
         {
-            Vector3 perpendicularToScoopFromUp = Vector3.Cross(transform.right, new Vector3(0, 1, 0));
+            Vector3 perpendicularToScoopFromUp = Vector3.Cross(transform.right, Vector3.up);
             float angle = Vector3.Angle(perpendicularToScoopFromUp, transform.up);
             if (state == ScoopState.Filled && angle > ANGLE_FOR_DOWNED)
             {
