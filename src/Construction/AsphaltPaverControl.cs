@@ -144,7 +144,7 @@ namespace Construction
 			currentAsphalt = Instantiate(asphaltPrefab);
 			// Parenting with worldPositionStays false puts the strip at the paver's pose.
 			// Detaching with true keeps it there while the paver drives on.
-			currentAsphalt.transform.SetParent(transform.gameObject.transform, false);
+			currentAsphalt.transform.SetParent(transform, false);
 			currentAsphalt.transform.SetParent(null, true);
 			startAsphaltPos = transform.position;
 

@@ -75,8 +75,8 @@ namespace Construction
 			{
                 // A level container gives 0. Leaning up 70° away from this horizontal direction
                 // gives 70, which is past the 60° limit.
-                Vector3 excavatorUp = Vector3.Cross(transform.right, Vector3.up);
-                float angle = Vector3.Angle(excavatorUp, transform.up) - 90f;
+                Vector3 perpendicularToContainerFromUp = Vector3.Cross(transform.right, Vector3.up);
+                float angle = Vector3.Angle(perpendicularToContainerFromUp, transform.up) - 90f;
                 // This runs every frame while tilted, as long as a zone is near and content
                 // remains.
                 if(angle > ANGLE_FOR_GIVE)

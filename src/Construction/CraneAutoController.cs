@@ -224,16 +224,16 @@ namespace Construction
         }
 
         /// <summary>
-        /// The parameter hides the regulator field. Here it is only the direction, +1 or -1.
+        /// The direction is +1 or -1.
         /// </summary>
-        void PartFirstRotate(float regulator)
+        void PartFirstRotate(float direction)
         {
-            var incrementValue = PART_FIRST_ROTATE_SPEED * Time.deltaTime * regulator;
+            var incrementValue = PART_FIRST_ROTATE_SPEED * Time.deltaTime * direction;
             var nextAngle = currentPartFirstAngle + incrementValue;
 
             // The piston turns at 0.05 * 560 = 28 degrees per second, against the boom's default
             // 20.
-            var incrementValueSecond = 0.05f * 560.0f * Time.deltaTime * regulator;
+            var incrementValueSecond = 0.05f * 560.0f * Time.deltaTime * direction;
             var nextAngleSecond = currentPistonLargeAngle + incrementValueSecond;
 
             // A step that would cross a limit is dropped, not clamped. The boom can stop up to one
